@@ -1,0 +1,8 @@
+using System;
+namespace LizardControls
+{
+    class serverCatalogs
+    {
+        internal static String[] _Names;
+    }
+}
