@@ -261,7 +261,7 @@ namespace LizardControls
                 c = f.Controls[i];
                 if (c is lizardServer)
                 {
-                    lizardServer l = (lizardServer)c;
+                    lizardServer l = (lizardServer)(object)c;
                     return l;
                 }
             }

@@ -144,10 +144,10 @@ namespace LizardControls
         private int _lastAction = -1;
         [Category("Lizards")]
         [Description("The last button action performed, ...")]
-        public int LastAction
+        public lizardButton.bnAction LastAction
         {
-            get { return this._lastAction; }
-            set { this._lastAction = value; }
+            get { return (lizardButton.bnAction)this._lastAction; }
+            set { this._lastAction = (int)value; }
         }
         #endregion
         #region Group Functions

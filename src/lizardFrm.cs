@@ -74,7 +74,7 @@ namespace LizardControls
             this.bnClose.Agent = null;
             this.bnClose.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
             this.bnClose.AutoSize = true;
-            this.bnClose.ButtonMode = LizardControls.lizardButton.btnMode.Normal;
+            this.bnClose.ButtonMode = -1;
             this.bnClose.ControlGroup = "";
             this.bnClose.DeleteActionDependants = null;
             this.bnClose.FieldAssistMessage = null;

@@ -434,7 +434,7 @@ namespace LizardControls {
 			groupObject1.WantGroupRecordId = true;
 			this.Agent.Groups = new lizardGroup.GroupObject[] {
         groupObject1};
-			this.Agent.LastAction = -1;
+			this.Agent.LastAction = (lizardButton.bnAction)(-1);
 			this.Agent.Location = new System.Drawing.Point(7, 228);
 			this.Agent.Name = "Agent";
 			this.Agent.Size = new System.Drawing.Size(20, 22);

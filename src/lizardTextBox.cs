@@ -4,9 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Collections.ObjectModel;
-using lizardTypeEditor;
-using lizardTypeConverter;
-using lizardGlobal;
 
 namespace LizardControls
 {

@@ -541,7 +541,7 @@ namespace LizardControls
             lsq.ServerSource = server;
             lsq.sqlConnect = true;
 
-            if (r == global.dbRequest.database)
+            if (r == global.dbRequest.databases)
             {
                 name = "name";
                 // database_id > 4 leaves out the four system databases.

@@ -78,6 +78,7 @@ namespace LizardControls
             set
             {
                 _instance = value;
+                Server.InstanceName = value;
                 // If the instance is set before any server, ServerName is left unchanged, and
                 // setting SelectedServer later builds it. Clearing the instance leaves ServerName
                 // as it was until SelectedServer is set again.
@@ -97,8 +98,9 @@ namespace LizardControls
             }
             set
             {
-                // The catalog has no effect on ServerName.
+                // The catalog has no effect on ServerName; the shared server connects to it.
                 _catalog = value;
+                Server.InitialCatalog = value;
                 
             }
         }
