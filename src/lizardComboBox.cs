@@ -129,7 +129,7 @@ namespace LizardControls
         }
         ~lizardComboBox()
         {
-            this.Dispose(true);
+            this.Dispose(false);
         }
 
         void lizardComboBox_KeyPress(object sender, KeyPressEventArgs e)
@@ -466,6 +466,7 @@ namespace LizardControls
                 if (this.gotLinkTable)
                 {
                     @global.GetFields(_linkTable, SqlDataSource.ServerSource);
+                    serverLinkField._Names = serverTableField._Names;
                 }
             }
         }

@@ -81,7 +81,7 @@ namespace LizardControls
       {
         node.ObjectNodeLoaded = false;
       }
-      base.Dispose();
+      base.Dispose(false);
     }
 
     #endregion

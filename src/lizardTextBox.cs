@@ -673,6 +673,10 @@ namespace LizardControls
                 // Only the first row is read, even though the statement returns the whole table
                 // ordered by the field.
                 this.Text = sq.get(_fieldName).ToString();
+                if (_wantRecordId && !string.IsNullOrEmpty(_recordIdFieldName))
+                {
+                    _recordId = int.Parse(sq.get(_recordIdFieldName));
+                }
                 if (_wantFieldDef == true)
                 {
                     // Field definitions are fetched only when a row was read.
