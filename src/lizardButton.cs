@@ -95,7 +95,7 @@ namespace LizardControls
 
         ~lizardButton()
         {
-            Dispose();
+            Dispose(false);
         }
 
 

@@ -33,7 +33,7 @@ namespace LizardControls
 
 	    ~lizardCheckBox()
 		{
-	        Dispose();
+	        Dispose(false);
 		}
 		
 		// internal types

@@ -89,7 +89,7 @@ namespace LizardControls
 
         ~lizardControlAgent()
         {
-            Dispose(true);
+            Dispose(false);
         }
 
         #endregion

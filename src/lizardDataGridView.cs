@@ -85,7 +85,7 @@ namespace LizardControls
 
 		~lizardDataGridView()
 		{
-			base.Dispose(true);
+			base.Dispose(false);
 		}
 		#endregion
 
@@ -433,11 +433,11 @@ namespace LizardControls
 			}
 		}		
 		
-		private void setColumnWidthsArray() {
+		private void setColumnWidthsArray(int fieldCount) {
 			string buff = "";
 			if(String.IsNullOrEmpty(ColWidths)) {
-				System.Array.Resize(ref colWidths, _fieldList.Length);
-				for(int i = 0; i < _fieldList.Length; i++) {
+				System.Array.Resize(ref colWidths, fieldCount);
+				for(int i = 0; i < fieldCount; i++) {
 					colWidths[i] = "100";
 				}
 				return;
@@ -575,7 +575,7 @@ namespace LizardControls
 			bool rows = false;
 			Color clrbuff = Color.White;
 			clrbuff = _rowColor;
-			setColumnWidthsArray();
+			setColumnWidthsArray(fields.Length);
 			int i, j;
 			if(ft.Length > 0) {
 				for(j = 0; j < ft.Length; j++) {

@@ -106,7 +106,7 @@ namespace LizardControls
         /// </summary>
         ~lizardDatePicker()
         {
-            base.Dispose();
+            base.Dispose(false);
         }
 
         private void lizardDatePicker_Leave(object sender, EventArgs e)

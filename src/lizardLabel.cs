@@ -83,7 +83,7 @@ namespace LizardControls
 
 		~lizardLabel()
 		{
-			Dispose();
+			Dispose(false);
 		}
 
 		#region Properties

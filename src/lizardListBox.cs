@@ -39,7 +39,7 @@ namespace LizardControls
 		
 	    ~lizardListBox()
 	    {
-	    	base.Dispose(true);
+	    	base.Dispose(false);
 	    }
 		
 	    private void lizardListBox_CursorChanged(object sender, EventArgs e)

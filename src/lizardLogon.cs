@@ -46,7 +46,7 @@ namespace LizardControls {
 		}
 
 		~lizardLogon() {
-			Dispose();
+			Dispose(false);
 		}
 
         private lizardLabel _headerLabel;

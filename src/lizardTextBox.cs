@@ -95,7 +95,7 @@ namespace LizardControls
         /// </summary>
         ~lizardTextBox()
         {
-            base.Dispose();
+            base.Dispose(false);
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace LizardControls
 
 		~lizardTreeView()
 		{
-			base.Dispose(true);
+			base.Dispose(false);
 		}
 
 		private void lizardTreeView_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)

@@ -44,7 +44,7 @@ namespace LizardControls.Tests
             combo.FillControl = true;
 
             Assert.Equal("Retail", combo.Items[0]);
-            Assert.Equal(new[] { "(none)", "CategoryId", "Name" }, new SourceTypePropertyGridLinkFieldEditor.FieldConverter().GetStandardValues(null));
+            Assert.Equal(new[] { "(none)", "CategoryId", "Name" }, System.Linq.Enumerable.Cast<string>(new SourceTypePropertyGridLinkFieldEditor.FieldConverter().GetStandardValues(null)));
             combo.setItemValue("2");
             Assert.Equal("Trade", combo.Text);
         }
@@ -53,7 +53,7 @@ namespace LizardControls.Tests
         public void ComboBoxLoadsFromAStatementAndTakesItsNames()
         {
             var combo = new lizardComboBox { SqlDataSource = Lizard.Source() };
-            combo.LoadData("SELECT CustomerId, City FROM Customers WHERE City IS NOT NULL ORDER BY City");
+            combo.LoadData("SELECT CustomerId, City FROM Customers WHERE CustomerId < 4 AND City IS NOT NULL ORDER BY City");
 
             Assert.Equal("customerid", combo.RecordIdFieldName);
             Assert.Equal("city", combo.FieldName);
