@@ -39,7 +39,8 @@ for _ in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/"$LIZARD_PORT") 2>/dev/null 
 if [ "$what" = test ]; then
   runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
   status=0
-  xvfb-run -a mono "$runner" tests/bin/Debug/net48/LizardControls.Tests.dll -parallel none -noshadow \
+  # A message box left open blocks a test for ever; the time limit turns that into a failure.
+  xvfb-run -a timeout 900 mono "$runner" tests/bin/Debug/net48/LizardControls.Tests.dll -parallel none -noshadow \
     | tee "$out/tests.log" || status=$?
   totals=$(grep -E 'Total: [0-9]+' "$out/tests.log" | tail -1)
   n() { echo "$totals" | sed -E "s/.*$1: ([0-9]+).*/\1/"; }

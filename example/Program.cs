@@ -33,6 +33,16 @@ namespace LizardExample
             source.sqlConnect = true;
             logon.Location = new Point(10, 10);
             Controls.Add(logon);
+            // After the logon, the grid and tree read through the server it connected.
+            var connect = new lizardButton { Action = lizardButton.bnAction.Connect };
+            connect.SetBounds(10, 290, 80, 26);
+            connect.ButtonClick += (s, e) =>
+            {
+                source.InheritStaticServer = true;
+                tree.SqlDataSource.InheritStaticServer = true;
+                Reload();
+            };
+            Controls.Add(connect);
 
             var lookUp = new lizardSQLSource { ServerSource = server, sqlConnect = true, SqlStatement = "SELECT CategoryId, Name FROM Categories ORDER BY Name" };
             var category = new lizardComboBox { Name = "cbCategory", SqlDataSource = lookUp, IsLookUp = true, LinkTable = "Categories", LinkTableField = "Name",

@@ -2469,6 +2469,7 @@ namespace LizardControls
             {
                 if (groupDependants[i].groupIndex != -1)
                 {
+                    buildSqlInsert(i);
                     sqlValues[i] = createInsertWithValues(gn[i].ControlGroup);
                 }
             }

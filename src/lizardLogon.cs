@@ -245,7 +245,7 @@ namespace LizardControls {
 		}
 
         [Category("Lizards"), Description("true, refreshes the list of servers, ...")]
-		public override void Refresh() {
+		public new void Refresh() {
 			this.Cursor = Cursors.WaitCursor;
             if (Connected == false) {
                 Execute = true;
@@ -322,6 +322,7 @@ namespace LizardControls {
             if (cbCatalog.Items.Count > 1) {
                 cbCatalog.SelectedIndex = 1;
                 worker.SelectedCatalog = cbCatalog.Text;
+                worker.Server.BuildConnectionString();
             }
 
             checkError();

@@ -210,6 +210,12 @@ namespace LizardControls.Tests
             agent.Groups[1].DependantGroupName = "Cust";
             agent.Groups[1].GroupDependsOnWhat = "CustomerId=";
             var saveAll = new lizardButton { Action = lizardButton.bnAction.SaveDependancies, Agent = agent, ControlGroup = "Ord" };
+            // A plain Save first fills the group's insert; Save+Dependants must still build its own.
+            Click(bNew);
+            teName.Text = "Ida";
+            cbCategory.SelectedIndex = 1;
+            Click(bSave);
+            Assert.Equal(1, (int)Lizard.Scalar("SELECT COUNT(*) FROM Customers WHERE Name = 'Ida'"));
             teName.Text = "Hal";
             cbCategory.SelectedIndex = 0;
             teItem.Text = "Ink";

@@ -22,17 +22,22 @@ namespace LizardControls.Tests
                 Assert.True(user.Enabled && logon.Controls["tePassword"].Enabled);
                 Lizard.Raise(user, "OnKeyDown", new KeyEventArgs(Keys.Return));
                 user.Text = Lizard.Login;
-                logon.Controls["tePassword"].Text = Lizard.Password;
+                logon.Controls["tePassword"].Text = "wrong";
                 Lizard.Raise(user, "OnKeyDown", new KeyEventArgs(Keys.Return));
                 Assert.True(logon.Controls["tePassword"].Focused);
 
                 Pick(Box(logon, "cbServer"), 0);
+                logon.Controls["tePassword"].Text = Lizard.Password;
+                Pick(Box(logon, "cbServer"), 0);
                 Assert.Equal("Lizard", Box(logon, "cbCatalog").Text);
+                Assert.Contains("Initial Catalog=Lizard;", static_worker.Server.SqlConnectionString);
                 Pick(Box(logon, "cbInstance"), 0);
                 Pick(Box(logon, "cbCatalog"), 1);
             });
 
-            Assert.Equal(new[] { "Cannot be empty..." }, said);
+            Assert.Equal(2, said.Count);
+            Assert.Equal("Cannot be empty...", said[0]);
+            Assert.Contains("Login failed for user '" + Lizard.Login + "'.", said[1]);
             Assert.True(logon.Connected);
             Assert.Contains("Initial Catalog=Lizard;", static_worker.Server.SqlConnectionString);
             Assert.True(static_worker.userAuthenticated);

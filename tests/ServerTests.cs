@@ -91,6 +91,14 @@ namespace LizardControls.Tests
             Assert.False(source.ExecuteReader(command));
             Assert.True(global.error);
             Assert.Contains("no such table: NoSuchTable", global.lastError);
+
+            // A batch stopped by its first statement is rolled back and leaves the session usable.
+            source.newCommand(source.ServerSource, "INSERT INTO Nowhere (x) VALUES (1)\r\nINSERT INTO Categories (Name) VALUES ('Lou')");
+            Assert.False(source.ExecSQL(null));
+            Assert.Contains("no such table: Nowhere", global.lastError);
+            Assert.Equal(0, (int)Lizard.Scalar("SELECT COUNT(*) FROM Categories WHERE Name = 'Lou'"));
+            source.newCommand(source.ServerSource, "UPDATE Categories SET Name = Name WHERE CategoryId = 1");
+            Assert.True(source.ExecSQL(null));
             global.error = false;
             global.lastError = "";
         }

@@ -370,7 +370,7 @@ class TdsSession
             catch (SqliteException e)
             {
                 Error(50000 + e.SqliteErrorCode, 16, e.Message);
-                Done(doneToken, more | 0x02, 0);
+                Done(doneToken, (rpc ? more : 0) | 0x02, 0);
                 if (!rpc)
                     break;
             }
