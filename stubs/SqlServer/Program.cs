@@ -16,6 +16,8 @@ class Settings
     public string Catalogs = ".";
     public string Login = "sa";
     public string Password = "";
+    // SQL Server's own databases: always there, holding no user tables.
+    public static readonly string[] SystemCatalogs = { "master", "tempdb", "model", "msdb" };
 
     public static Settings Parse(string[] args)
     {

@@ -189,7 +189,7 @@ class TdsSession
             return false;
         }
         string file = settings.CatalogFile(catalog);
-        if (file == null && !new[] { "master", "tempdb", "model", "msdb" }.Contains(catalog, StringComparer.OrdinalIgnoreCase))
+        if (file == null && !Settings.SystemCatalogs.Contains(catalog, StringComparer.OrdinalIgnoreCase))
         {
             Error(4060, 11, $"Cannot open database \"{catalog}\" requested by the login. The login failed.");
             Done(0xFD, 0x02, 0);
@@ -317,12 +317,12 @@ class TdsSession
         {
             if (request == 5)
             {
-                Run("BEGIN");
+                Translator.Run(db, "BEGIN");
                 EnvChange(8, BitConverter.GetBytes(++transactionId), new byte[0]);
             }
             else if (request == 7 || request == 8)
             {
-                Run(request == 7 ? "COMMIT" : "ROLLBACK");
+                Translator.Run(db, request == 7 ? "COMMIT" : "ROLLBACK");
                 EnvChange(request == 7 ? 9 : 10, new byte[0], BitConverter.GetBytes(transactionId));
             }
             Done(0xFD, 0, 0);
@@ -333,13 +333,6 @@ class TdsSession
             Done(0xFD, 0x02, 0);
         }
         Flush();
-    }
-
-    void Run(string sql)
-    {
-        using var cmd = db.CreateCommand();
-        cmd.CommandText = sql;
-        cmd.ExecuteNonQuery();
     }
 
     void Execute(string batch, List<SqliteParameter> parameters, bool rpc)

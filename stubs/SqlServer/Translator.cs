@@ -26,16 +26,23 @@ static class Translator
                 Add(statements, current);
             foreach (char c in line)
             {
-                if (c == '\'') quoted = !quoted;
-                else if (!quoted && c == '(') depth++;
-                else if (!quoted && c == ')') depth--;
-                else if (!quoted && depth == 0 && c == ';') { Add(statements, current); continue; }
+                if (TopLevel(c, ref quoted, ref depth) && c == ';') { Add(statements, current); continue; }
                 current.Append(c);
             }
             current.Append('\n');
         }
         Add(statements, current);
         return statements;
+    }
+
+    // Follows quotes and parentheses; true when c is outside both and is neither.
+    static bool TopLevel(char c, ref bool quoted, ref int depth)
+    {
+        if (c == '\'') quoted = !quoted;
+        else if (!quoted && c == '(') depth++;
+        else if (!quoted && c == ')') depth--;
+        else return !quoted && depth == 0;
+        return false;
     }
 
     static void Add(List<string> statements, StringBuilder current)
@@ -77,10 +84,7 @@ static class Translator
         for (int i = start; i <= end; i++)
         {
             char c = i < end ? sql[i] : ',';
-            if (c == '\'') quoted = !quoted;
-            else if (!quoted && c == '(') depth++;
-            else if (!quoted && c == ')') depth--;
-            else if (!quoted && depth == 0 && c == ',')
+            if (TopLevel(c, ref quoted, ref depth) && c == ',')
             {
                 items.Add(sql.Substring(itemStart, i - itemStart));
                 itemStart = i + 1;
@@ -100,11 +104,7 @@ static class Translator
         bool quoted = false;
         for (int i = from; i < sql.Length; i++)
         {
-            char c = sql[i];
-            if (c == '\'') quoted = !quoted;
-            else if (!quoted && c == '(') depth++;
-            else if (!quoted && c == ')') depth--;
-            else if (!quoted && depth == 0 && string.Compare(sql, i, word, 0, word.Length, true) == 0
+            if (TopLevel(sql[i], ref quoted, ref depth) && string.Compare(sql, i, word, 0, word.Length, true) == 0
                 && (i == 0 || !char.IsLetterOrDigit(sql[i - 1]))
                 && (i + word.Length == sql.Length || !char.IsLetterOrDigit(sql[i + word.Length])))
                 return i;
@@ -138,9 +138,9 @@ static class Translator
             Run(db, "INSERT INTO sysobjects VALUES(@id, @n, 'U')", ("@id", id), ("@n", table));
             foreach (var column in Query(db, "SELECT cid, name, type, \"notnull\", pk FROM pragma_table_info(@t)", ("@t", table)))
             {
-                string declared = ((string)column[2]).ToLowerInvariant().Trim();
+                string declared = (string)column[2];
                 int paren = declared.IndexOf('(');
-                string baseName = (paren < 0 ? declared : declared.Substring(0, paren)).Trim();
+                string baseName = BaseType(declared);
                 if (baseName == "integer")
                     baseName = "int";
                 var type = Types.FirstOrDefault(x => x.name == baseName);
@@ -156,16 +156,24 @@ static class Translator
         }
     }
 
+    // "VarChar(50)" gives "varchar".
+    internal static string BaseType(string declared)
+    {
+        string name = (declared ?? "").ToLowerInvariant();
+        int paren = name.IndexOf('(');
+        return (paren < 0 ? name : name.Substring(0, paren)).Trim();
+    }
+
     // sys.databases: the four system databases, then one row for each catalog file.
     static void Databases(SqliteConnection db, Settings settings)
     {
         Run(db, "DROP TABLE IF EXISTS temp.sys_databases; CREATE TEMP TABLE sys_databases(name TEXT COLLATE NOCASE, database_id INTEGER)");
-        var names = new[] { "master", "tempdb", "model", "msdb" }.Concat(settings.CatalogNames()).ToList();
+        var names = Settings.SystemCatalogs.Concat(settings.CatalogNames()).ToList();
         for (int i = 0; i < names.Count; i++)
             Run(db, "INSERT INTO sys_databases VALUES(@n, @i)", ("@n", names[i]), ("@i", i + 1));
     }
 
-    static void Run(SqliteConnection db, string sql, params (string, object)[] parameters)
+    internal static void Run(SqliteConnection db, string sql, params (string, object)[] parameters)
     {
         using var cmd = db.CreateCommand();
         cmd.CommandText = sql;
@@ -201,11 +209,7 @@ class SqlType
 
     public static SqlType For(string declared, IEnumerable<object> values)
     {
-        string name = (declared ?? "").ToLowerInvariant();
-        int paren = name.IndexOf('(');
-        if (paren >= 0)
-            name = name.Substring(0, paren);
-        name = name.Trim();
+        string name = Translator.BaseType(declared);
         bool wide = values.Any(v => v is long l && (l > int.MaxValue || l < int.MinValue));
         switch (name)
         {
