@@ -20,7 +20,7 @@ namespace LizardControls
             ref int totalentries,
             SV_101_TYPES servertype,
             [MarshalAs(UnmanagedType.LPWStr)] string domain,
-            int resume_handle
+            ref int resume_handle
             );
 
         [DllImport("netapi32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
@@ -101,6 +101,7 @@ namespace LizardControls
           List<string> serverList = new List<string>();
           int entriesRead=0;
           int totalEntries=0;
+          int resumeHandle=0;
           try
           {
             do
@@ -112,7 +113,7 @@ namespace LizardControls
               IntPtr myBuff;
               // Level 101 makes the buffer hold SERVER_INFO_101 entries. A prefmaxlen of -1 asks
               // for all data in one buffer. Only servers flagged SV_TYPE_SQLSERVER are returned.
-              int result = NetServerEnum(null, 101, out myBuff, -1, ref entriesRead, ref totalEntries, SV_101_TYPES.SV_TYPE_SQLSERVER, null, 0);
+              int result = NetServerEnum(null, 101, out myBuff, -1, ref entriesRead, ref totalEntries, SV_101_TYPES.SV_TYPE_SQLSERVER, null, ref resumeHandle);
               // Entries may be read even when the result is neither code, so entriesRead alone
               // also allows reading.
               if ((result == ERROR_SUCCESS) || (result == ERROR_MORE_DATA) || (entriesRead > 0))
@@ -132,7 +133,8 @@ namespace LizardControls
               // PtrToStructure has already copied the names into managed strings, so freeing here
               // leaves the list valid.
               NetApiBufferFree(myBuff);
-            } while (entriesRead < totalEntries && entriesRead != 0);
+              // The resume handle makes each further pass continue where the last one ended.
+            } while (serverList.Count < totalEntries && entriesRead != 0);
           }
           catch (Exception ex)
           {

@@ -60,7 +60,7 @@ namespace LizardControls
         }
 
         [Description("Node header names (seperate by , ), ..."), Category("Lizards")]
-        [EditorAttribute(typeof(System.Array),typeof(UITypeEditor)),]
+        [EditorAttribute(typeof(System.ComponentModel.Design.ArrayEditor),typeof(UITypeEditor)),]
         public string[] SqlString
         {
             get { return _sql; }

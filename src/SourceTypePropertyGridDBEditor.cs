@@ -36,7 +36,7 @@ namespace LizardControls
 
             [TypeConverter(typeof(DataBaseConverter))]
             [Browsable(true)]
-            internal String DbValues
+            public String DbValues
             {
                 get
                 {

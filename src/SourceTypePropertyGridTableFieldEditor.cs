@@ -54,7 +54,7 @@ namespace LizardControls
 
             [Browsable(true)]
             [TypeConverter(typeof(FieldConverter))]
-            internal string FieldNames
+            public string FieldNames
             {
                 get 
                 {

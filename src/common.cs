@@ -223,8 +223,8 @@ namespace LizardControls
             if (d != "")
             {
                 Array.Resize(ref az, az.Length + 1);
+                az[az.Length - 1] = s;
             }
-            az[az.Length - 1] = s;
 
             return (object[])az;
         }
@@ -360,7 +360,7 @@ namespace LizardControls
         internal static string HexToString(string hexValues)
         {
             string s = null;
-            hexValues.Trim();
+            hexValues = hexValues.Trim();
             string[] hexValuesSplit = hexValues.Split(',');
 
             foreach (String hex in hexValuesSplit)

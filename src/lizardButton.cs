@@ -125,11 +125,12 @@ namespace LizardControls
 
         private void lizardButton_KeyDown(object sender, KeyEventArgs e)
         {
+            if (e.KeyCode != Keys.Return)
+                return;
             lizardButtonArgs bArgs = new lizardButtonArgs(this.Parent, _action);
             bArgs.Parent = this;
             bArgs.Action= _action;
             this.lizardButton_ButtonClick(sender,  bArgs);
-            this.doAction(bArgs);
         }
 
         private void lizardButton_MouseLeave(object sender, EventArgs e)
@@ -328,7 +329,11 @@ namespace LizardControls
 
                     if ((lizardButton.buttonModes)ButtonMode == lizardButton.buttonModes.Insert)
                     {
-                        Agent.InsertGroupRecord(ControlGroup);
+                        if (!Agent.InsertGroupRecord(ControlGroup))
+                        {
+                            e.Action = (int)lizardButton.bnAction.Abort;
+                            break;
+                        }
                         Agent.SetGroupButtons(this.ControlGroup, global.btnAction.None);
                         e.Action = (int)lizardButton.bnAction.Save;
                         e.RecordId = Agent.lastRecordAdded(ControlGroup);
@@ -342,6 +347,8 @@ namespace LizardControls
                                                                @global.lastError;                            
                             MessageBox.Show(updateErrorMessage, "Update Failure",
                                         MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            e.Action = (int)lizardButton.bnAction.Abort;
+                            break;
                         }
 
                         Agent.SetGroupButtons(this.ControlGroup, global.btnAction.Save);
@@ -471,7 +478,7 @@ namespace LizardControls
             for (i = 0; i < this.Parent.Controls.Count; i++)
             {
                 string strCtrlGroupName = this.ctrlGroupName(this.Parent.Controls[i]);
-                if (strCtrlGroupName != "(none)" || strCtrlGroupName == this.ControlGroup)
+                if (strCtrlGroupName != "(none)" && strCtrlGroupName == this.ControlGroup)
                 {
                     groupFound = true;
                     break;

@@ -63,10 +63,11 @@ namespace LizardControls
 			get { return _connect; }
 			set
 			{
-				// The value is stored only when SqlDataSource is set. Unlike the list box, the
+				// Without a SqlDataSource, Connect is false. Unlike the list box, the
 				// user's answers do not stop the table lookup; gotTableValues records whether
 				// GetTables succeeded.
 				if (sq != null) _connect = value;
+				else _connect = false;
 				if (_connect == true)
 				{
 					if (sq.ServerSource.Connect == false)
@@ -285,7 +286,7 @@ namespace LizardControls
 			// Table Orders, id OrderId and field Paid give "SELECT Orders.OrderId, Orders.Paid
 			// From Orders ORDER BY Paid". When the condition fails, the source keeps its earlier
 			// statement.
-			if ((!string.IsNullOrEmpty(this._tableName)) && (this.sq != null) && (!string.IsNullOrEmpty(this._recordIdFieldName)))
+			if ((!string.IsNullOrEmpty(this._tableName)) && (this.sq != null) && (!string.IsNullOrEmpty(this._recordIdFieldName)) && (!string.IsNullOrEmpty(this._fieldName)))
 			{
 				string sqlStmt;
 				sqlStmt = "SELECT " + this._tableName + "." + this._recordIdFieldName;
@@ -311,9 +312,11 @@ namespace LizardControls
 			if (sq.Command == null || !sq.ExecuteReader(sq.Command)) return;
 			if (sq.read()) 
 			{
-				// bool.Parse accepts only "True" or "False" (any case, surrounding spaces allowed)
-				// and throws on anything else, including null.
-				this.Checked = bool.Parse(sq.get(_fieldName));
+				// A bit column reads "True" or "False"; a numeric one is checked when it reads
+				// "1", and a NULL leaves the box unchecked.
+				string value = sq.get(_fieldName);
+				bool isChecked;
+				this.Checked = bool.TryParse(value, out isChecked) ? isChecked : value.Trim() == "1";
 				if(this.WantFieldDef == true)
 				{ //add field definitions to a collection property, which is to be available at runtime...
 					// Field definitions are fetched only when a row came back, and they replace

@@ -511,7 +511,7 @@ namespace LizardControls
 
         public void LoadData()
         {
-            if (sq == null && _connect)
+            if (sq == null)
             {
                 MessageBox.Show(this.Name + " SQL Data Source not set..", "lizardControl Association", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
@@ -589,8 +589,7 @@ namespace LizardControls
         /// <summary>
         /// Expects "select id, field from table ...". For "SELECT CustId, Name FROM Customers ORDER
         /// BY Name" it sets RecordIdFieldName "custid", FieldName "name" and TableName "customers",
-        /// all lower-cased. The statement must contain a comma and "from". Some text must also
-        /// follow the table name, or Substring gets a negative length and throws.
+        /// all lower-cased. The statement must contain a comma and "from".
         /// </summary>
         private void setProperties(string sql)
         {
@@ -605,13 +604,13 @@ namespace LizardControls
             s = s.Remove(0, (s.IndexOf("from") + 4));
             s.Trim();
             if (x.Contains(","))
-                FieldName = x.Substring(0, x.IndexOf(","));
+                FieldName = x.Substring(0, x.IndexOf(",")).Trim();
             else
                 FieldName = x.Trim();
 
             s = s.Trim();
             // When connected, setting TableName also fetches that table's fields.
-            TableName = s.Substring(0, s.IndexOf(" "));
+            TableName = s.Split(' ')[0];
 
         }
 
@@ -637,9 +636,9 @@ namespace LizardControls
         /// <summary>
         /// With ids [5, 8, 12]: from 8, forward gives 12 and back gives 5. From 12, either way
         /// gives 12. From 5, back gives 5. For an id not in the list, such as 6, forward gives 12
-        /// (the entry after the first larger one) and back gives 12 (the last larger one). With no
-        /// larger id the result is -1. The ids are in list order, which is not necessarily numeric
-        /// order.
+        /// (the entry after the first larger one, or that one when it is the last) and back gives
+        /// 12 (the last larger one). With no larger id the result is -1. The ids are in list order,
+        /// which is not necessarily numeric order.
         /// </summary>
         public int NextRecordId(int recordId, bool forward)
         {
@@ -695,7 +694,7 @@ namespace LizardControls
                             }
                             else
                             {
-                                nextId = _recordIds[i - 1];
+                                nextId = _recordIds[i];
                                 break;
                             }
                         }

@@ -21,6 +21,10 @@ namespace LizardControls
       {
         components.Dispose();
       }
+      if (disposing && node != null)
+      {
+        node.ObjectNodeLoaded = false;
+      }
       base.Dispose(disposing);
     }
 
@@ -112,7 +116,7 @@ namespace LizardControls
     }
     void b_Click(object sender, lizardButtonArgs e)
     {
-      Dispose(true);
+      Dispose();
     }
 
     public bool LoadCombo
@@ -158,7 +162,7 @@ namespace LizardControls
     /// </summary>
     internal void b_Click(object sender, EventArgs e)
     {
-      Dispose(true);
+      Dispose();
     }
     
     #endregion

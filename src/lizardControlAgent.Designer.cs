@@ -137,7 +137,7 @@ namespace LizardControls
                     findFocusControlOrder();
                     return;
                 }
-                gn = null;
+                gn = new lizardGroup.GroupObject[0];
             }
         }
 
@@ -192,6 +192,7 @@ namespace LizardControls
             if (e == null)
             {
                 _adv = true;
+                e = new KeyEventArgs(Keys.Return); // no key event advances as Return does
             }
             if (e!= null)
             {
@@ -520,9 +521,9 @@ namespace LizardControls
             {
                 this._focusNext = this.controlGroupIndex;
             }
-            if (this.nextControlIndex == this.gn[this._focusNext].Ctrl.Length && this.gn[gIndex].DefaultEditButon != null)
+            if (this.nextControlIndex == this.gn[this._focusNext].Ctrl.Length && this.gn[this._focusNext].DefaultEditButon != null)
             {
-                this.gn[gIndex].DefaultEditButon.Focus();
+                this.gn[this._focusNext].DefaultEditButon.Focus();
                 return;
             }
             if (this.nextControlIndex > this.gn[this._focusNext].Ctrl.Length - 1)
@@ -2045,7 +2046,7 @@ namespace LizardControls
                 str = remainder; 
                 remainder = gn[j].GroupSqlUpdate.Substring(0, gn[j].GroupSqlUpdate.IndexOf("SET"));
                 remainder = remainder + "SET " + str + " WHERE " + gn[j].RecordIdFieldName + " = " + gn[j].GroupRecordId;
-                gn[j].GroupSqlInsert = remainder;
+                gn[j].GroupSqlUpdate = remainder;
             }
             return remainder;
         }
@@ -2525,7 +2526,7 @@ namespace LizardControls
                     {
                         compositeSql = compositeSql + sqlValues[i] + "\r\n"; 
                     }
-                    sqlWorker.ExecSql(this, compositeSql);
+                    proceed = sqlWorker.ExecSql(this, compositeSql);
                     //reset the composite string
                     for (int i = 0; i < groupDependants.Length; i++)
                     {
@@ -2879,7 +2880,8 @@ namespace LizardControls
                 resultString = "DELETE FROM " + gn[i].TableName + " WHERE " + gn[i].RecordIdFieldName + " = " + id.ToString();
                 if (deletesql != "")
                 {
-                    resultString = resultString + "\r\n" + deletesql;
+                    // the dependant rows go first, so their foreign keys never point at a deleted row
+                    resultString = deletesql + resultString;
                 }
                 if (dependent)
                 {
@@ -2899,10 +2901,7 @@ namespace LizardControls
                 }
                 if (!cancel)
                 {
-                    if (sqlWorker.ExecSql(this, resultString))
-                    {
-                        retVal = true;
-                    }
+                    retVal = sqlWorker.ExecSql(this, resultString);
                 }
             }
             return retVal;

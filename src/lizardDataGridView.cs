@@ -379,6 +379,7 @@ namespace LizardControls
 		
 	#region methods
 		private void setLinkFields(string value) {
+			System.Array.Resize(ref lf, 0);
 			if ( value == null || value == "") { return; }
 			string lookUpBuff = value;
 			while(lookUpBuff.Contains(";")) {
@@ -523,8 +524,11 @@ namespace LizardControls
 			strBuff = strBuff.ToLower();
 			strBuff = strBuff.Replace("select", "");
 			strBuff = strBuff.Trim();
-			RecordIdFieldName = strBuff.Substring(0, strBuff.IndexOf(","));
-			strBuff = strBuff.Replace(RecordIdFieldName + ",", "");
+			// The first of two or more columns is the record id; a single column is only shown.
+			if(strBuff.IndexOf(",") > 0) {
+				RecordIdFieldName = strBuff.Substring(0, strBuff.IndexOf(","));
+				strBuff = strBuff.Replace(RecordIdFieldName + ",", "");
+			}
 			buff = strBuff.Substring(0, strBuff.IndexOf("from"));
 			strBuff.Trim();
 			buff = strBuff.Substring(0, strBuff.IndexOf("from")+4);
@@ -532,7 +536,7 @@ namespace LizardControls
 			strBuff = strBuff.Substring(0, strBuff.IndexOf("from")+4);
 			strBuff = strBuff.Trim();
 			if(buff.Contains("from")) {
-				buff = buff.Replace("from", "");
+				buff = buff.Replace("from", "").Trim();
 			}
 			while(buff.Contains(",")) {
 				System.Array.Resize(ref _fields, _fields.Length+1);
@@ -546,7 +550,7 @@ namespace LizardControls
 			}
 			strBuff = sql.Substring(sql.IndexOf("from")+4);
 			strBuff = strBuff.Trim();
-			TableName = strBuff.Substring(0,strBuff.IndexOf(" "));
+			TableName = strBuff.Split(' ')[0];
 			if(strBuff.Contains("where")) {
 				strBuff = strBuff.Substring(strBuff.IndexOf("where")+5);
 				strBuff = strBuff.Trim();
@@ -711,7 +715,7 @@ namespace LizardControls
 							switch(dataType.ToString()) {
 								case "bit" :
 									DataGridViewCheckBoxCell chk = new DataGridViewCheckBoxCell();
-									chk.Value = sq.get(fields[i]).ToString();
+									chk.Value = sq.get(fieldBuff).ToString();
 									dRow.Cells.Add(chk);
 									break;
 								default :
@@ -747,7 +751,7 @@ namespace LizardControls
 						Rows.Add(dRow);
 						if(RowCount % 10 == 0) {Application.DoEvents();}
 					}
-					for(i = 0; i < fieldCount; i++) {
+					for(i = 0; i < fieldCount && i < colWidths.Length; i++) {
 						Columns[i].Width = int.Parse(colWidths[i]);
 					}
 					if(ft.Length > 0 && Rows.Count > 1) {
@@ -896,7 +900,7 @@ namespace LizardControls
 		
 			[Browsable(true),
 			TypeConverter(typeof(FieldConverter))]
-			internal string FieldNames {
+			public string FieldNames {
 				get {
 					string r = "";
 					if (_fieldValues != null) {

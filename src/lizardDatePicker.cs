@@ -187,10 +187,10 @@ namespace LizardControls
         public bool Connect
         {
             get { return _connect; }
-            // A value is stored only while SqlDataSource is set; otherwise _connect keeps its
-            // previous value. When true, it asks in turn to activate the server source and then to
-            // open the SQL connection. Tables are listed only if the last prompt shown was
-            // answered Yes. When no prompt is shown, success keeps its value from an earlier call.
+            // A value is stored only while SqlDataSource is set; otherwise _connect is false.
+            // When true, it asks in turn to activate the server source and then to open the SQL
+            // connection. Tables are listed only if the last prompt shown was answered Yes, or
+            // when no prompt is shown.
             set
             {
                 // Set the lizardSqlSource instance pointer - sq.
@@ -198,8 +198,13 @@ namespace LizardControls
                 {
                     _connect = value; 
                 }                
+                else
+                {
+                    _connect = false;
+                }
                 if (_connect == true)
                 {
+                    success = true;
                     // Check if the lzSqlSource is set to True.
                     if (sq.ServerSource.Connect == false)
                     {

@@ -150,9 +150,9 @@ namespace LizardControls
 			
 			if (flash)
 			{
-				// Once the saved colour equals the warning colour, later calls keep the saved
-				// colour and font unchanged.
-				if (_colorBuf != _warningColor)
+				// Once the label shows the warning colour, later calls keep the saved colour and
+				// font unchanged.
+				if (ForeColor != _warningColor)
 				{
 					_colorBuf = ForeColor;
 					_fontBuf = Font;

@@ -65,14 +65,16 @@ namespace LizardControls
 		public bool Connect
 		{
 			get { return _connect; }
-			// The value is stored only when SqlDataSource is set; otherwise Connect keeps its
-			// previous value. The user is asked about the server first, then about SqlConnect, and
-			// the table list is fetched last.
+			// The value is stored only when SqlDataSource is set; otherwise Connect is false.
+			// The user is asked about the server first, then about SqlConnect, and the table list
+			// is fetched last.
 			set
 				{
 					if (sq != null) _connect = value;
+					else _connect = false;
 					if (_connect == true)
 					{
+						success = true;
 						if (this != null)
 						{
 							if (sq.ServerSource.Connect == false)
@@ -96,10 +98,9 @@ namespace LizardControls
 											}
 										}
 									}
-									// success is a field, so it carries over between calls. When
-									// both prompts appear, the second answer overwrites the first
-									// and alone decides whether tables are fetched. When neither
-									// prompt appears, the previous value decides.
+									// When both prompts appear, the second answer overwrites the
+									// first and alone decides whether tables are fetched. When
+									// neither prompt appears, tables are fetched.
 									success = true;
 								}
 								else

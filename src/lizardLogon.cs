@@ -67,11 +67,11 @@ namespace LizardControls {
 				if (_execute) {
 					global.error = false;
 					global.lastError = "";
-                    initializing = true;
 
                     // Connects only from a cleared state. A second Execute = true while connected
                     // does nothing; Refresh is the path that rescans.
                     if (worker.Initialized == false && worker.Server.Connected == false) { 
+                        initializing = true;
 						try {
 							worker.Connect = true;
 							worker.Initialized = true;
@@ -87,7 +87,9 @@ namespace LizardControls {
                                 Execute = false;
                             }
 						}
-                        catch (Exception) {
+                        catch (Exception ex) {
+                            global.error = true;
+                            global.lastError = ex.Message;
                             checkError();
                             initializing = false;
                             Execute = false;
@@ -167,7 +169,7 @@ namespace LizardControls {
 					}
 				}
 				else {
-					cbInstance.Items.Add("none found");
+					cbInstance.Items.Add("(none found)");
 				}
 
 				cbCatalog.Items.Clear();
@@ -288,7 +290,7 @@ namespace LizardControls {
             // Only mouse-driven selections are handled. SelectedIndex assignments made in code are
             // ignored.
             if (e.MouseDown == false) { return; }
-            if (initializing == true || cbInstance.SelectedText == "(none found)") { return; }
+            if (initializing == true || cbServer.Text == "(none found)") { return; }
             if (Execute == false) { return; }
             
             // A "(local)" server forces Windows Authentication and wipes the stored credentials.
@@ -330,7 +332,7 @@ namespace LizardControls {
 
         private void cbInstance_SelectedChanged(object sender, lizardArgs e) {
             if (e.MouseDown == false) { return; }
-            if (initializing == true || cbInstance.SelectedText == "(none found)") { return; }
+            if (initializing == true || cbInstance.Text == "(none found)") { return; }
             if (Execute == false) { return; }
 
             if (cbInstance.SelectedIndex != 0) {

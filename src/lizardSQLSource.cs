@@ -419,7 +419,10 @@ namespace LizardControls
       Command.Parameters.AddWithValue("@fieldName", fieldName ?? "");
 
       if (!ExecuteReader(Command))
+      {
+        terminate();
         return null;
+      }
 
       if (read())
       {
@@ -464,7 +467,10 @@ namespace LizardControls
       sqlSource.Command.Parameters.AddWithValue("@fieldName", fieldName ?? "");
 
       if (sqlSource.ExecuteReader(sqlSource.Command) == false)
+      {
+        sqlSource.terminate();
         return false;
+      }
 
       try
       {
@@ -515,7 +521,7 @@ namespace LizardControls
     }
     /// <summary>
     /// The statement must return a column named "datatype". Returns null when the command fails or
-    /// no row comes back.
+    /// no row comes back. The connection is closed before it returns.
     /// </summary>
     internal object GetSqlDataType(string sql, lizardSQLSource sq)
     {
@@ -525,11 +531,15 @@ namespace LizardControls
       if (sq.Command == null)
         return obj;
       if (!sq.ExecuteReader(sq.Command))
+      {
+        sq.terminate();
         return null;
+      }
       if (sq.read())
       {
         obj = sq.get("datatype");
       }
+      sq.terminate();
       return obj;
     }
 

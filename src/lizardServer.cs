@@ -626,7 +626,7 @@ namespace LizardControls
                     {
                         _returnServerName = _serverName;
                     }
-                    else
+                    else if (sqlServer._Names != null && sqlServer._Names.Length > 0)
                     {
                         _returnServerName = sqlServer._Names[0];
                     }
@@ -646,6 +646,7 @@ namespace LizardControls
                 else
                 {
                     serverCatalogs._Names = null;
+                    _serverCatalogs = null;     // so GetCatalogs loads them again, even for the same server
                     BuildConnectionString();
                     GetCatalogs();
                  
@@ -671,9 +672,9 @@ namespace LizardControls
             get
             {
 
-                if (Connect && string.IsNullOrEmpty(_instanceName))
+                if (Connect && string.IsNullOrEmpty(_instanceName) && serverInstance._Names != null && serverInstance._Names.Length > 0)
                 {
-                    string firstInstance = serverInstance._Names[0];
+                    return serverInstance._Names[0];
                 }
                 return _instanceName;
             }
@@ -1014,7 +1015,7 @@ namespace LizardControls
 
             // Set before any server search, because isItLocal compares server names against
             // WorkStationId.
-            WorkStationId = userDomainName;
+            WorkStationId = System.Environment.MachineName;
 
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyName))
             {

@@ -293,10 +293,10 @@ namespace LizardControls
         public bool Connect
         {
             get { return _connect; }
-            // A value is stored only while SqlDataSource is set. The prompts run in order:
-            // activate the server source, then open the SQL connection. Tables are listed only if
-            // the last prompt shown was answered Yes. Unlike the date picker, gotLinkTable is not
-            // set here.
+            // A value is stored only while SqlDataSource is set, else Connect is false. The prompts
+            // run in order: activate the server source, then open the SQL connection. Tables are
+            // listed only if the last prompt shown was answered Yes, or when no prompt is shown.
+            // Unlike the date picker, gotLinkTable is not set here.
             set
             {
                 // Set the lizardSqlSource instance pointer - sq.
@@ -304,8 +304,13 @@ namespace LizardControls
                 {
                     _connect = value;
                 }
+                else
+                {
+                    _connect = false;
+                }
                 if (_connect == true)
                 {
+                    success = true;
                     // Check if the binding source is set to True.
                     if (sq.ServerSource.Connect == false)
                     {

@@ -504,6 +504,7 @@ namespace LizardControls
 			this.SelectedNode = ftNode;
 
 			string[] fieldName = getFields(sql);
+			selectedNode = null;
 
 
 			lizardSQLSource sq1 = new lizardSQLSource();
@@ -565,8 +566,8 @@ namespace LizardControls
 			{
 				this.ExpandAll();
 				
-				// -1 means no record to highlight.
-				if(selectedRecordId != -1)
+				// -1 means no record to highlight, as does an id that no row holds.
+				if(selectedRecordId != -1 && selectedNode != null)
 				{
 					this.SelectedNode = (TreeNode) selectedNode;
 					this.SelectedNode.ForeColor = Color.Blue;
@@ -597,8 +598,8 @@ namespace LizardControls
 				temp = temp.Trim();
 			}
 
-			if(temp.IndexOf("distinct") > 0)
-				temp = temp.Remove(temp.IndexOf("distinct"), 8);
+			if(temp.IndexOf("distinct") >= 0)
+				temp = temp.Remove(temp.IndexOf("distinct"), 8).Trim();
 				
 			// With table prefixes, each pass drops text up to the next dot and keeps the name up
 			// to the following comma. So "c.id, c.name" becomes "id", then "name".
@@ -712,7 +713,7 @@ namespace LizardControls
 		{
 			bool r = false;
 			for(int i = 0; i < nodeObject.Length; i++)
-				if(this.nodeObject[i].node == (lizardTreeNode)node)
+				if(this.nodeObject[i].node == (lizardTreeNode)node && nodeObject[i].frm != null)
 				{
 					nodeObject[i].frm.BringToFront();
 					r = true;
@@ -923,7 +924,7 @@ namespace LizardControls
 
 			// When the panel would overflow the parent, it is centred instead. Example: parent
 			// 600, panel 200 gives Left 200.
-			if(p.Width + xp > this.Parent.Width)
+			if(p.Width + x > this.Parent.Width)
 				p.Left = this.Parent.Width / 2 - p.Width/2;
 
 			p.BringToFront();

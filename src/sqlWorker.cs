@@ -213,6 +213,7 @@ namespace LizardControls
                         bExists = true;
                     }
                 }
+                agent.SqlDataSource.terminate();
             }
             
             if ( !bExists )
@@ -225,7 +226,7 @@ namespace LizardControls
 
         internal static bool ExecSql(lizardControlAgent fg, string sql)
         {
-            bool ret = true;
+            bool ret = false;
             fg.SqlDataSource.Command = fg.SqlDataSource.newCommand(fg.SqlDataSource.ServerSource, sql);
 
             if (fg.SqlDataSource.Command == null)
@@ -245,10 +246,11 @@ namespace LizardControls
 
             // The statement must return a column aliased "total"; with no row or a failed reader
             // the count stays 0.
-            if( agent.SqlDataSource.ExecuteReader(agent.SqlDataSource.Command) && agent.SqlDataSource.Command != null )
+            if( agent.SqlDataSource.Command != null && agent.SqlDataSource.ExecuteReader(agent.SqlDataSource.Command) )
                 if (agent.SqlDataSource.read())
                     count = int.Parse(agent.SqlDataSource.get("total"));
-            
+            agent.SqlDataSource.terminate();
+
             return count;
         }
 
@@ -260,9 +262,10 @@ namespace LizardControls
             int ret = -1;
             fg.SqlDataSource.SqlStatement = sql;
             fg.SqlDataSource.Command = fg.SqlDataSource.newCommand(fg.SqlDataSource.ServerSource, sql);
-            if (fg.SqlDataSource.ExecuteReader(fg.SqlDataSource.Command) && fg.SqlDataSource.Command != null)
+            if (fg.SqlDataSource.Command != null && fg.SqlDataSource.ExecuteReader(fg.SqlDataSource.Command))
                 if (fg.SqlDataSource.read())
                     ret = int.Parse(fg.SqlDataSource.get("id"));
+            fg.SqlDataSource.terminate();
 
             return ret;
         }
@@ -380,7 +383,7 @@ namespace LizardControls
             string d = null;
             string q = null;
 
-            if (source == null)
+            if (source != null)
             {
                 source.sqlConnect = true;
             }
@@ -474,7 +477,8 @@ namespace LizardControls
 
         /// <summary>
         /// c must be a string for every listed type except datetime, which goes through ToString.
-        /// Types not listed, such as smallint or bigint, yield "" rather than the input.
+        /// Types not listed, such as smallint or bigint, keep the input's text; an empty value
+        /// (a NULL column) stays empty.
         /// </summary>
         internal static string setValueByDataType(object c, object dataType)
         {
@@ -483,6 +487,8 @@ namespace LizardControls
             string szDataType;
 
             szDataType = dataType.ToString();
+            if (Convert.ToString(c) == "")
+                return value;
 
             switch (szDataType)
             {
@@ -521,6 +527,7 @@ namespace LizardControls
                 break;
 
                 default:
+                    value = Convert.ToString(c);
                 break;
             }
             // end native sql data types 

@@ -69,6 +69,13 @@ namespace LizardControls.Tests
             Assert.False(teName.AllowNull);
             Assert.True(bEdit.Enabled && bNew.Enabled && bDelete.Enabled);
             Assert.False(bSave.Enabled);
+
+            // Filling the update keeps the insert template for a later insert.
+            Assert.True(agent.SetGroupValues("Cust", false));
+            Assert.Contains("Name= 'Alice'", agent.Groups[0].GroupSqlUpdate);
+            Assert.EndsWith("WHERE CustomerId = 1", agent.Groups[0].GroupSqlUpdate);
+            Assert.True(agent.SetGroupValues("Cust", true));
+            Assert.StartsWith("INSERT INTO Customers (Name,City,Active,Joined,CategoryId)\r\nVALUES('Alice'", agent.Groups[0].GroupSqlInsert);
         }
 
         [Fact]
@@ -90,6 +97,7 @@ namespace LizardControls.Tests
 
             Assert.Equal("Dave|Hull|True|03/05/2024 00:00:00|2", Row("SELECT Name, City, Active, Joined, CategoryId FROM Customers WHERE CustomerId = " + args.RecordId));
             Assert.Equal((int)lizardButton.bnAction.Save, args.Action);
+            Assert.True(agent.SqlDataSource.Reader.IsClosed);
         }
 
         [Fact]
@@ -104,6 +112,16 @@ namespace LizardControls.Tests
 
             Assert.Equal("Eve|O'Bath", Row("SELECT Name, City FROM Customers WHERE CustomerId = " + id));
             Assert.Equal(lizardButton.bnAction.Edit, agent.LastAction);
+
+            // A name another customer holds is refused: the save is reported aborted and can be retried.
+            Click(bEdit);
+            teName.Text = "Alice";
+            var args = new lizardButtonArgs(null, 0);
+            var said = Lizard.Answering(DialogResult.OK, () => bSave.Button_Click(args));
+            Assert.StartsWith("Update Failed", said[0]);
+            Assert.Equal((int)lizardButton.bnAction.Abort, args.Action);
+            Assert.True(bSave.Enabled);
+            global.error = false;
         }
 
         [Fact]
@@ -128,6 +146,22 @@ namespace LizardControls.Tests
             Lizard.Answering(DialogResult.No, () => Click(bDelete));
 
             Assert.Equal(1, (int)Lizard.Scalar("SELECT COUNT(*) FROM Customers WHERE CustomerId = " + id));
+
+            // Only Enter on the button acts, once.
+            var asked = Lizard.Answering(DialogResult.No, () =>
+            {
+                Lizard.Raise(bDelete, "OnKeyDown", new KeyEventArgs(Keys.A));
+                Lizard.Raise(bDelete, "OnKeyDown", new KeyEventArgs(Keys.Return));
+            });
+            Assert.Single(asked);
+
+            // Without its dependants the customer's orders keep it: the delete fails and says so.
+            bDelete.DeleteActionDependants = null;
+            var args = new lizardButtonArgs(null, 0);
+            Lizard.Answering(DialogResult.Yes, () => bDelete.Button_Click(args));
+            Assert.Equal((int)lizardButton.bnAction.Abort, args.Action);
+            Assert.Equal(1, (int)Lizard.Scalar("SELECT COUNT(*) FROM Customers WHERE CustomerId = " + id));
+            global.error = false;
         }
 
         [Fact]
@@ -135,6 +169,7 @@ namespace LizardControls.Tests
         {
             CustomerForm();
             agent.GetGroupRecord("Cust", "CustomerId = 1", "CustomerId");
+            Assert.True(agent.MoveNextAllowed(teName, null));
             var enter = new KeyEventArgs(Keys.Return);
             Assert.True(agent.MoveNextAllowed(teName, enter));
             agent.FocusNext();
@@ -154,9 +189,32 @@ namespace LizardControls.Tests
         }
 
         [Fact]
+        public void EnterAtTheEndOfAGroupFocusesItsEditButton()
+        {
+            CustomerForm(true);
+            agent.Groups[0].DefaultEditButon = bEdit;
+            agent.SetGroupRank("Ord", -1);
+            agent.GetGroupRecord("Cust", "CustomerId = 1", "CustomerId");
+            Assert.True(agent.MoveNextAllowed(cbCategory, new KeyEventArgs(Keys.Return)));
+            agent.FocusNext();
+            Assert.True(bEdit.Focused);
+        }
+
+        [Fact]
         public void GroupsCanBeDisabledClearedAndGivenHints()
         {
-            CustomerForm();
+            var form = CustomerForm();
+            var stray = new lizardButton { Action = lizardButton.bnAction.Edit };
+            form.Controls.Add(stray);
+            Assert.Single(Lizard.Answering(DialogResult.OK, () => stray.ControlGroup = "Nope"));
+            Assert.Equal("", stray.ControlGroup);
+            stray.ControlGroup = "Cust";
+            Assert.Equal("Cust", stray.ControlGroup);
+            // Asked to find its groups before it knows its form, an agent finds them when told to focus one.
+            var late = new lizardControlAgent { SqlDataSource = Lizard.Source(), FindGroupControls = true, ThisParent = form };
+            late.SetNextFocusGroup("Cust");
+            Assert.Equal("Customers", late.Groups[0].TableName);
+
             agent.GetGroupRecord("Cust", "CustomerId = 1", "CustomerId");
             agent.EnableGroup("Cust", false);
             Assert.False(teName.Enabled || chkActive.Enabled || dpJoined.Enabled || cbCategory.Enabled);
@@ -180,6 +238,9 @@ namespace LizardControls.Tests
             Assert.False(sqlWorker.checkDuplicateForInsert(agent, "Cust"));
             agent.Groups[0].CheckDuplicatesAnywhere = true;
             Assert.True(sqlWorker.checkDuplicateForInsert(agent, "Cust"));
+            Assert.True(agent.SqlDataSource.Reader.IsClosed);
+            Assert.Equal(2, sqlWorker.GetRecordCount(agent, "SELECT COUNT(*) AS total FROM Orders WHERE CustomerId = 1"));
+            Assert.True(agent.SqlDataSource.Reader.IsClosed);
         }
 
         [Fact]
@@ -223,6 +284,9 @@ namespace LizardControls.Tests
             Click(saveAll);
 
             Assert.Equal("Ink|Hal", Row("SELECT Item, Customers.Name FROM Orders JOIN Customers ON Orders.CustomerId = Customers.CustomerId WHERE Item = 'Ink'"));
+            teName.Text = "Alice";
+            Assert.False(agent.InsertForDependancies("Cust"));
+            global.error = false;
         }
 
         static string Row(string sql)

@@ -19,6 +19,10 @@ namespace LizardControls.Tests
             text.Execute(true);
             Assert.Equal("Alice", text.Text);
             Assert.Equal(1, text.RecordId());
+
+            text.SqlDataSource = null;
+            text.Connect = true;
+            Assert.False(text.Connect);
         }
 
         [Fact]
@@ -59,6 +63,11 @@ namespace LizardControls.Tests
             Assert.Equal("city", combo.FieldName);
             Assert.Equal("customers", combo.TableName);
             Assert.Equal(new object[] { "Leeds", "York" }, new object[] { combo.Items[0], combo.Items[1] });
+
+            combo.LoadData("SELECT CustomerId, Name, City FROM Customers");
+            Assert.Equal("name", combo.FieldName);
+            Assert.Equal("customers", combo.TableName);
+            Assert.Equal("Alice", combo.Items[0]);
         }
 
         [Fact]
@@ -74,6 +83,9 @@ namespace LizardControls.Tests
             Assert.Equal(2, combo.NextRecordId(0, true));
             Assert.Equal(3, combo.NextRecordId(0, false));
             Assert.Equal(-1, combo.NextRecordId(99, true));
+
+            combo.LoadData("SELECT CustomerId, Name FROM Customers WHERE CustomerId IN (1, 3) ORDER BY Name");
+            Assert.Equal(3, combo.NextRecordId(2, true));
         }
 
         [Fact]
@@ -114,6 +126,10 @@ namespace LizardControls.Tests
             Assert.Equal("Retail", list.Items[0]);
             list.SelectedIndex = 1;
             Assert.Equal(2, list.SelectedRecordId());
+
+            list.SqlDataSource = null;
+            list.Connect = true;
+            Assert.False(list.Connect);
         }
 
         [Fact]
@@ -128,6 +144,28 @@ namespace LizardControls.Tests
             check.SqlDataSource.SqlStatement = "SELECT CustomerId, Active FROM Customers WHERE CustomerId = 1";
             check.LoadData();
             Assert.True(check.Checked);
+
+            // A NULL leaves the box unchecked; a number checks it when it is 1.
+            check.SqlDataSource.SqlStatement = "SELECT CustomerId, City AS Active FROM Customers WHERE CustomerId = 2";
+            check.LoadData();
+            Assert.False(check.Checked);
+            check.SqlDataSource.SqlStatement = "SELECT CustomerId, CategoryId AS Active FROM Customers WHERE CustomerId = 1";
+            check.LoadData();
+            Assert.True(check.Checked);
+        }
+
+        [Fact]
+        public void DatePickerConnectsOnlyWithASource()
+        {
+            var date = new lizardDatePicker { SqlDataSource = new lizardSQLSource { ServerSource = Lizard.Server() } };
+            Lizard.Answering(DialogResult.No, () => date.Connect = true);
+            date.SqlDataSource.sqlConnect = true;
+            date.Connect = true;
+            Assert.True(date.gotTableValues);
+
+            date.SqlDataSource = null;
+            date.Connect = true;
+            Assert.False(date.Connect);
         }
 
         [Fact]
@@ -144,6 +182,10 @@ namespace LizardControls.Tests
             label.Flash = false;
             Assert.Equal(System.Drawing.Color.Black, label.ForeColor);
             Assert.True(label.Visible);
+            label.Flash = true;
+            label.Flash = true;
+            label.Flash = false;
+            Assert.Equal(System.Drawing.Color.Black, label.ForeColor);
         }
 
         [Fact]
@@ -186,6 +228,8 @@ namespace LizardControls.Tests
             Assert.Equal("it''s", common.checkSingleQuote("it's"));
             Assert.Equal("'it''s'", common.checkSingleQuote("'it's'"));
             Assert.Equal("'a'", common.checkSingleQuote("'a'"));
+            Assert.Equal(new object[] { "a", "b" }, common.getValues((object)"a,b", ","));
+            Assert.Empty(common.getValues((object)"", ","));
         }
 
         [Fact]
@@ -219,6 +263,12 @@ namespace LizardControls.Tests
             Assert.Contains("Lizard", Values(server["InitialCatalog"]));
             Assert.Contains("Customers", Values(box["TableName"]));
             Assert.Contains("Amount", Values(box["FieldName"]));
+            Assert.Contains("Amount", Values(TypeDescriptor.GetProperties(new SourceTypePropertyGridTableFieldEditor.FieldsValues())["FieldNames"]));
+
+            // Naming the same server again loads its catalogs again.
+            Lizard.Server().ServerName = "localhost";
+            Assert.Contains("Lizard", Values(server["InitialCatalog"]));
+            Assert.Contains("Lizard", Values(TypeDescriptor.GetProperties(new SourceTypePropertyGridDBEditor.DataBasesValues())["DbValues"]));
         }
 
         [Fact]

@@ -39,6 +39,29 @@ namespace LizardControls.Tests
             Assert.Equal(new object[] { "Carol", "York" }, Cells(grid, 1));
         }
 
+        [Fact]
+        public void GridLoadsStatementsOfAnyShapeAndColumnsOfEachType()
+        {
+            var grid = new lizardDataGridView { SqlDataSource = Lizard.Source() };
+            Lizard.Form(grid);
+            grid.LoadData("SELECT Name FROM Customers");
+            Assert.Equal("customers", grid.TableName);
+            Assert.Equal("Alice", grid.Rows[0].Cells[0].Value);
+
+            // Fewer widths than columns; a smallint and a NULL money column.
+            grid = new lizardDataGridView { SqlDataSource = Lizard.Source(), ColWidths = "90" };
+            Lizard.Form(grid);
+            grid.LoadData("SELECT OrderId, Item, Qty, Amount FROM Orders WHERE OrderId = 4");
+            Assert.Equal(new object[] { "Vase", "2", "" }, Cells(grid, 0));
+            Assert.Equal(90, grid.Columns[0].Width);
+
+            // A bit column named with its table.
+            grid = new lizardDataGridView { SqlDataSource = Lizard.Source(), TableName = "Customers", FieldList = "Customers.Name,Customers.Active" };
+            Lizard.Form(grid);
+            grid.Fill(true, "Customers.CustomerId = 1", "");
+            Assert.Equal(new object[] { "Alice", "True" }, Cells(grid, 0));
+        }
+
         static object[] Cells(DataGridView grid, int row)
         {
             var cells = new object[grid.ColumnCount];
@@ -67,6 +90,12 @@ namespace LizardControls.Tests
             var added = tree.AddNode((lizardTreeNode)root, "New", global.lizardTypes.lizardListBox, 9);
             Assert.Equal(9, tree.GetRecordId(added));
             Assert.Equal(global.lizardTypes.lizardListBox, added.ObjectType);
+
+            // A record id that no row holds highlights nothing.
+            tree.PopulateTree(99, global.lizardTypes.none);
+            Assert.Equal(3, tree.Nodes[0].Nodes.Count);
+            Assert.True(tree.PopulateTree("SELECT DISTINCT CustomerId, Name FROM Customers WHERE CustomerId < 3 ORDER BY Name", global.lizardTypes.none));
+            Assert.Equal("Bob", tree.Nodes[0].Nodes[1].Text);
         }
 
         [Fact]
@@ -98,6 +127,11 @@ namespace LizardControls.Tests
             var panel = tree.ShowNodeObject(tree.SqlDataSource, tree.Nodes[0].Nodes[1], global.lizardTypes.lizardComboPanel, null);
             Assert.IsType<lizardComboPanel>(panel);
             Assert.True(((lizardComboPanel)panel).ShowCloseButton);
+            Assert.IsType<lizardTreeView>(tree.ShowNodeObject(tree.SqlDataSource, tree.Nodes[0].Nodes[1], global.lizardTypes.lizardTreeView, "Tree"));
+
+            // Closing the panel frees its node at once.
+            Lizard.Raise(((lizardComboPanel)panel).Btn, "OnClick", System.EventArgs.Empty);
+            Assert.False(((lizardTreeNode)tree.Nodes[0].Nodes[1]).ObjectNodeLoaded);
         }
     }
 }

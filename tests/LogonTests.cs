@@ -9,6 +9,9 @@ namespace LizardControls.Tests
         public void LogonFillsItsListsAndConnectsTheSharedServerWithASqlLogin()
         {
             var logon = new lizardLogon();
+            // Not on a form yet, the lists cannot be filled: that is shown and nobody is signed in.
+            Assert.Single(Lizard.Answering(DialogResult.OK, () => logon.Execute = true));
+            Assert.False(static_worker.userAuthenticated);
             var form = Lizard.Form(logon);
             var said = Lizard.Answering(DialogResult.OK, () =>
             {
@@ -46,6 +49,11 @@ namespace LizardControls.Tests
             logon.Refresh();
             Assert.Equal("localhost", Box(logon, "cbServer").Items[0]);
             Assert.Equal("Connected to: localhost", form.Text);
+
+            // Execute again while connected leaves the lists answering.
+            logon.Execute = true;
+            Pick(Box(logon, "cbAuthentication"), 0);
+            Assert.False(logon.Controls["teUser"].Enabled);
         }
 
         static lizardComboBox Box(lizardLogon logon, string name)

@@ -19,6 +19,10 @@ namespace LizardControls.Tests
             Assert.Equal("Lizard", server.InitialCatalog);
             Assert.Equal("Data Source=localhost\\LIZARD;Initial Catalog=Lizard;Connect Timeout=50;Pwd=" + Lizard.Password + ";Uid=" + Lizard.Login,
                 server.BuildConnectionString());
+
+            // With no instance chosen, the first installed one is offered.
+            server.InstanceName = "";
+            Assert.Equal("LIZARD", server.InstanceName);
         }
 
         [Fact]
@@ -70,6 +74,8 @@ namespace LizardControls.Tests
             Assert.False(source.AllowNull("Customers", "Name", source));
             Assert.True(source.AllowNull("Customers", "City", source));
             Assert.False(source.AllowNull("Customers", "NoSuchColumn", source));
+            Assert.Equal("'2.50'", sqlWorker.getDataValueByType(source, "Amount", "Orders", "2.5", true));
+            Assert.True(source.Reader.IsClosed);
         }
 
         [Fact]

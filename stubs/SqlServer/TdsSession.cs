@@ -196,7 +196,8 @@ class TdsSession
             Flush();
             return false;
         }
-        db = new SqliteConnection("Data Source=" + (file ?? ":memory:"));
+        // SQL Server always enforces declared foreign keys; SQLite only when asked.
+        db = new SqliteConnection("Data Source=" + (file ?? ":memory:") + ";Foreign Keys=True");
         db.Open();
 
         EnvChange(1, catalog, "");

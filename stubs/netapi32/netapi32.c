@@ -72,7 +72,7 @@ static int browse(char names[][NAME_LENGTH])
 
 int NetServerEnum(const uint16_t *servername, int level, void **bufptr, int prefmaxlen,
                   int *entriesread, int *totalentries, uint32_t servertype,
-                  const uint16_t *domain, int resume_handle)
+                  const uint16_t *domain, int *resume_handle)
 {
     char names[MAX_SERVERS][NAME_LENGTH];
     int count = (servertype & SV_TYPE_SQLSERVER) ? browse(names) : 0;
@@ -95,6 +95,8 @@ int NetServerEnum(const uint16_t *servername, int level, void **bufptr, int pref
     *bufptr = block;
     *entriesread = count;
     *totalentries = count;
+    if (resume_handle)
+        *resume_handle = 0;
     return 0;
 }
 
