@@ -136,8 +136,8 @@ namespace LizardControls
         {
             if (this.FollowKeyPress) { scan.TrackKeyPress(this, e.KeyChar); }
             // _suppressKey blocks a single key press and is cleared after every press. Whoever
-            // sets it must set it again for each key. Backspace (8) always gets through.
-            if (_suppressKey && e.KeyChar != 8) { e.Handled = true; }
+            // sets it must set it again for each key. Backspace always gets through.
+            if (_suppressKey && e.KeyChar != (char)Keys.Back) { e.Handled = true; }
             _suppressKey = false;
         }
 

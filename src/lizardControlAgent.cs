@@ -293,14 +293,14 @@ namespace LizardControls
                 {
                     return true; //not a numeric field, <number>
                 }
-                if (e.KeyValue >= 65 && e.KeyValue <= 90) // is between A=65 and 90, indicates, forces form retry
+                if (e.KeyValue >= (int)Keys.A && e.KeyValue <= (int)Keys.Z) // is between A and Z, indicates, forces form retry
                 {
                     _alpha = true;
                 }
 
-                if ((int)e.KeyCode < 48 || (int)e.KeyCode > 57)
+                if (e.KeyCode < Keys.D0 || e.KeyCode > Keys.D9)
                 {
-                    if ((int)e.KeyCode < 96 || (int)e.KeyCode > 105)
+                    if (e.KeyCode < Keys.NumPad0 || e.KeyCode > Keys.NumPad9)
                     {
                         _isNumeric = false;
                     }
@@ -318,7 +318,7 @@ namespace LizardControls
             {
                 lizardTextBox t = (lizardTextBox)sender;
                 fn = t.FieldName;
-                if (e.KeyValue == 189 && t.Text.IndexOf("-") != 0) //change to non numpad minus char
+                if (e.KeyValue == (int)Keys.OemMinus && t.Text.IndexOf("-") != 0) //change to non numpad minus char
                 {
                     _pos += t.Text + "-";
                     posOfMinus = _pos.IndexOf("-");
@@ -340,7 +340,7 @@ namespace LizardControls
             {
                 lizardComboBox cb = (lizardComboBox)sender;
                 fn = cb.FieldName;
-                if (e.KeyValue == 189 && cb.Text.IndexOf("-") != 0) //change to non numpad minus char
+                if (e.KeyValue == (int)Keys.OemMinus && cb.Text.IndexOf("-") != 0) //change to non numpad minus char
                 {
                     _pos += cb.Text + "-";
                     posOfMinus = _pos.IndexOf("-");
@@ -357,7 +357,7 @@ namespace LizardControls
             if (sender is lizardTextBox)
             {
                 lizardTextBox t = (lizardTextBox)sender;
-                if (e.KeyValue == 190 && (string)sqlWorker.getDataType(this.SqlDataSource, t.FieldName, t.TableName) == "int")
+                if (e.KeyValue == (int)Keys.OemPeriod && (string)sqlWorker.getDataType(this.SqlDataSource, t.FieldName, t.TableName) == "int")
                 {
                     global.lastError = "The " + t.PrettyName + " field accepts integers only, it does not accept '.'";
                     t._suppressKey = true;
@@ -368,7 +368,7 @@ namespace LizardControls
             if (sender is lizardComboBox)
             {
                 lizardComboBox t = (lizardComboBox)sender;
-                if (e.KeyValue == 190 && (string)sqlWorker.getDataType(this.SqlDataSource, t.FieldName, t.TableName) == "int")
+                if (e.KeyValue == (int)Keys.OemPeriod && (string)sqlWorker.getDataType(this.SqlDataSource, t.FieldName, t.TableName) == "int")
                 {
                     global.lastError = "The " + t.PrettyName + " field accepts integers only, it does not accept '.'";
                     t._suppressKey = true;
@@ -377,11 +377,11 @@ namespace LizardControls
 
             }
             #endregion minus
-            //test for 190 => . Period,[.] numpad, and
-            //189 = - Minus, 109 Keys.Decimal keys numberpad - minus ...
+            //test for Keys.OemPeriod => . Period,[.] numpad, and
+            //Keys.OemMinus = - Minus, Keys.Subtract keys numberpad - minus ...
             if (!_isNumeric) //allows probable decimal and minus
             {
-                if (e.KeyValue == 190 || e.KeyValue == 189) //tested for 48 -57 range values
+                if (e.KeyValue == (int)Keys.OemPeriod || e.KeyValue == (int)Keys.OemMinus) //tested for D0 - D9 range values
                 {
                     _isNumeric = true;
                 }

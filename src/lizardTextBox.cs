@@ -99,7 +99,7 @@ namespace LizardControls
         }
 
         /// <summary>
-        /// _suppressKey is one-shot. It swallows the current key except backspace (char 8) and is
+        /// _suppressKey is one-shot. It swallows the current key except backspace and is
         /// then cleared after every key press, so it must be set again before each key that is to
         /// be suppressed.
         /// </summary>
@@ -108,7 +108,7 @@ namespace LizardControls
             // Set the KeyChar to handled based on the suppress property - .
             if (_suppressKey == true)
             {
-                if (e.KeyChar != 8)
+                if (e.KeyChar != (char)Keys.Back)
                 {
                     e.Handled = true;
                 }
