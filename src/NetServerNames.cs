@@ -136,10 +136,9 @@ namespace LizardControls
               // The resume handle makes each further pass continue where the last one ended.
             } while (serverList.Count < totalEntries && entriesRead != 0);
           }
-          catch (Exception ex)
+          catch (Exception)
           {
             // Any exception ends the search and returns the names gathered so far, possibly none.
-            string msg = ex.Message;
           }
           return serverList;
         }

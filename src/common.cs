@@ -226,7 +226,7 @@ namespace LizardControls
                 az[az.Length - 1] = s;
             }
 
-            return (object[])az;
+            return az;
         }
 
         /// <summary>

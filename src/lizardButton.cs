@@ -101,7 +101,7 @@ namespace LizardControls
 
         protected override void OnClick(EventArgs e)
         {
-            if ((bnAction)Action != bnAction.Abort)
+            if (Action != bnAction.Abort)
             {
                 base.OnClick(e);
                 this.OnButtonClick(this, bArgs);
@@ -515,10 +515,10 @@ namespace LizardControls
 
         internal string ctrlGroupName(object c)
         {
-            lizardComboBox lc = new lizardComboBox();
-            lizardTextBox lt = new lizardTextBox();
-            lizardCheckBox lCh = new lizardCheckBox();
-            lizardListBox lL = new lizardListBox();
+            lizardComboBox lc;
+            lizardTextBox lt;
+            lizardCheckBox lCh;
+            lizardListBox lL;
             string retval = "";
 
             if (c is lizardCheckBox)

@@ -339,8 +339,7 @@ namespace LizardControls
 
 		internal void SetFocus()
 		{
-		Control xF =  (Control)this;
-			xF.Select();			
+			this.Select();
 		}
 
 		protected override void Dispose(bool disposing)

@@ -741,8 +741,7 @@ namespace LizardControls
 
         internal void SetFocus()
         {
-            ComboBox c = this;
-            c.Focus();
+            this.Focus();
         }
 
         public void Execute(bool connect)

@@ -455,7 +455,6 @@ namespace LizardControls
                 str = cb.Text;
                 prettyName = cb.PrettyName;
                 _allowNull = cb.AllowNull;
-                bool hasDigits = cb.NumericOnly;
             }
             if (String.IsNullOrEmpty(str))
             {
@@ -582,13 +581,11 @@ namespace LizardControls
                                         {
                                             if (frmControls[t] == null)
                                             {
-                                                frmControls[t] = new object();
                                                 frmControls[t] = this._frm.Controls[i];
                                                 try
                                                 {
-                                                    gn[s].Ctrl = new lizardGroup.GroupObject[frmControls.Length];
                                                     gn[s].Ctrl = frmControls;
-                                                    groupNameList[s][1] = int.Parse(controlSequenceWithinARow.ToString()).ToString(); // num of ctrl for group name.
+                                                    groupNameList[s][1] = controlSequenceWithinARow.ToString(); // num of ctrl for group name.
                                                     gn[s].GroupCount = int.Parse(groupNameList[s][1].ToString());
                                                 }
                                                 catch (Exception ex)
@@ -657,27 +654,9 @@ namespace LizardControls
 
         private void setFrmControl(Control c)
         {
-            if (c is lizardCheckBox)
-            {
-                c = (lizardCheckBox)c;
-            }
-            if (c is lizardComboBox)
-            {
-                c = (lizardComboBox)c;
-            }
-            if (c is lizardTextBox)
-            {
-                c = (lizardTextBox)c;
-
-            }
             if (c is lizardDatePicker)
             {
                 dp = (lizardDatePicker)c;
-
-            }
-            if (c is lizardListBox)
-            {
-                c = (lizardListBox)c;
 
             }
 
@@ -1230,33 +1209,28 @@ namespace LizardControls
             {
                 chk = (lizardCheckBox)c;
                 chk.FieldOrder = next;
-                c = (lizardCheckBox)chk;
             }
             if (c is lizardComboBox)
             {
                 cb = (lizardComboBox)c;
                 cb.FieldOrder = next;
-                c = (lizardComboBox)cb;
             }
 
             if (c is lizardDatePicker)
             {
                 dp = (lizardDatePicker)c;
                 dp.FieldOrder = next;
-                c = (lizardDatePicker)dp;
             }
             if (c is lizardListBox)
             {
                 lb = (lizardListBox)c;
                 lb.FieldOrder = next;
-                c = (lizardListBox)lb;
             }
 
             if (c is lizardTextBox)
             {
                 te = (lizardTextBox)c;
                 te.FieldOrder = next;
-                c = (lizardTextBox)te;
             }
 
             return c;
@@ -1570,7 +1544,7 @@ namespace LizardControls
             bool b = false;
             int PId = -1;
             string PWhat = null;
-            bool dependant = (bool)gn[gIndex].GroupDependant;
+            bool dependant = gn[gIndex].GroupDependant;
             if (dependant)
             {
                 PId = getGroupRecordId(gn[gIndex].DependantGroupName);
@@ -1647,7 +1621,7 @@ namespace LizardControls
             sq.Command = sq.newCommand(sq.ServerSource, sql);
             if (sq.Command == null)
             {
-                return (object)null;
+                return null;
             }
             if (sq.ExecuteReader(sq.Command))
             {
@@ -1685,7 +1659,7 @@ namespace LizardControls
                 }
                 else
                 {
-                    retv = (object)chk.FieldDataType;
+                    retv = chk.FieldDataType;
                 }
 
             }
@@ -1711,7 +1685,7 @@ namespace LizardControls
                 }
                 else
                 {
-                    retv = (object)cb.FieldDataType;
+                    retv = cb.FieldDataType;
                 }
 
             }
@@ -2066,7 +2040,7 @@ namespace LizardControls
             }
             if (gn[j].GroupSqlInsert != "")
             {
-                bool _dependant = (bool)gn[j].GroupDependant;
+                bool _dependant = gn[j].GroupDependant;
                 if (_dependant)
                 {
                     int _PId = getGroupRecordId(gn[j].DependantGroupName);
@@ -2100,7 +2074,7 @@ namespace LizardControls
                 str = str.Trim();
                 while (str.IndexOf("@") >= 0)//while properly formatted group sql
                 {
-                    i = (int)(str.IndexOf("@") + 1);
+                    i = str.IndexOf("@") + 1;
                     int x = str.IndexOf(",") - 1;
                     if (x <= 0)
                     {
@@ -2723,7 +2697,7 @@ namespace LizardControls
 
             for (int i = 0; i < gn[_indx].Ctrl.Length; i++)
             {
-                if ((String)ctrlGroupName(gn[_indx].Ctrl[i]) == groupName)
+                if (ctrlGroupName(gn[_indx].Ctrl[i]) == groupName)
                 {
                     clearControls(gn[_indx].Ctrl[i]);
                     ctrlLabelFlash((Control)gn[_indx].Ctrl[i], false);
@@ -3086,7 +3060,7 @@ namespace LizardControls
                 {
                     if (gn[i].DefaultEditButon != null)
                     { 
-                        SetGroupButtons((String)gn[i].ControlGroup, global.btnAction.None); 
+                        SetGroupButtons(gn[i].ControlGroup, global.btnAction.None); 
                     }
                 }
             }

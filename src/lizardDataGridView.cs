@@ -131,7 +131,7 @@ namespace LizardControls
 									this.SqlDataSource.ServerSource.Connect = true;
 								}
 							}
-							if (!(bool) this.SqlDataSource.sqlConnect) {
+							if (!this.SqlDataSource.sqlConnect) {
 								string m = this.SqlDataSource.GetType().Name + ": ";
 								m = m + "Property SqlConnect is False, connect Y/N?";
 								result = MessageBox.Show(m
@@ -689,7 +689,7 @@ namespace LizardControls
 						}
 						if(WantRecordId) {
 							System.Array.Resize(ref recordIds,recordIds.Length + 1);
-							recordId = int.Parse(sq.get(RecordIdFieldName).ToString());
+							recordId = int.Parse(sq.get(RecordIdFieldName));
 							recordIds[recordIds.Length-1] = recordId;
 						}
 						string table = "";
@@ -715,13 +715,13 @@ namespace LizardControls
 							switch(dataType.ToString()) {
 								case "bit" :
 									DataGridViewCheckBoxCell chk = new DataGridViewCheckBoxCell();
-									chk.Value = sq.get(fieldBuff).ToString();
+									chk.Value = sq.get(fieldBuff);
 									dRow.Cells.Add(chk);
 									break;
 								default :
 									DataGridViewTextBoxCell txt = new DataGridViewTextBoxCell();
 									txt.Value = 
-										sqlWorker.setValueByDataType(sq.get(fieldBuff).ToString()
+										sqlWorker.setValueByDataType(sq.get(fieldBuff)
 										                             , dataType
 										                             );
 									if(ft.Length > 0) {
@@ -746,7 +746,7 @@ namespace LizardControls
 									}
 									break;
 							}
-							fieldNames[i] = sq.get(fieldBuff).ToString();
+							fieldNames[i] = sq.get(fieldBuff);
 						}
 						Rows.Add(dRow);
 						if(RowCount % 10 == 0) {Application.DoEvents();}

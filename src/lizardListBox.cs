@@ -400,8 +400,7 @@ namespace LizardControls
 
 		internal void SetFocus()
 		{
-			Control xF =  (Control)this;
-			xF.Select();			
+			this.Select();
 		}
 		
 

@@ -426,7 +426,7 @@ namespace LizardControls
 
       if (read())
       {
-        _fieldData.Add(new string[1, 3, 1] { { { get("column_name") }, { get("datatype") }, { get("length").ToString() } } });
+        _fieldData.Add(new string[1, 3, 1] { { { get("column_name") }, { get("datatype") }, { get("length") } } });
       }
       terminate();
 

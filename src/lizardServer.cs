@@ -1009,10 +1009,6 @@ namespace LizardControls
             string[] retVal = new string[0];
             const string keyName = @"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL";
 
-            string userDomainName = System.Environment.UserDomainName;
-            string userName = System.Environment.UserName;
-            string logonName = userDomainName + @"\" + userName;
-
             // Set before any server search, because isItLocal compares server names against
             // WorkStationId.
             WorkStationId = System.Environment.MachineName;

@@ -677,7 +677,7 @@ namespace LizardControls
             {
                 // Only the first row is read, even though the statement returns the whole table
                 // ordered by the field.
-                this.Text = sq.get(_fieldName).ToString();
+                this.Text = sq.get(_fieldName);
                 if (_wantRecordId && !string.IsNullOrEmpty(_recordIdFieldName))
                 {
                     _recordId = int.Parse(sq.get(_recordIdFieldName));

@@ -211,7 +211,7 @@ namespace LizardControls
 					
 			r.Text = sq.ServerSource.InitialCatalog;
 			this.Nodes.Add(r);
-			this.SelectedNode =(TreeNode)r;
+			this.SelectedNode = r;
 
 			lizardTreeNode NodeTable = new lizardTreeNode();
 
@@ -243,7 +243,7 @@ namespace LizardControls
 			{
 				tb2 = sq.get("table_name");
 				
-				this.SelectedNode = (TreeNode)r;
+				this.SelectedNode = r;
 
 				if(tb1 == "" || tb1 != tb2)
 				{
@@ -257,7 +257,7 @@ namespace LizardControls
 				if(tb == "" || tb != sq.get("table_name"))
 				{
 
-					this.SelectedNode = (TreeNode)NodeTable;
+					this.SelectedNode = NodeTable;
 
 					lizardTreeNode TblNodeFieldDef = new lizardTreeNode();
 
@@ -265,7 +265,7 @@ namespace LizardControls
 					TblNodeFieldDef.Text = TblNodeFieldDef.FieldDef_FieldName;
 					NodeTable.Nodes.Add(TblNodeFieldDef);
 
-					this.SelectedNode = (TreeNode) TblNodeFieldDef;
+					this.SelectedNode = TblNodeFieldDef;
 
 					lizardTreeNode TblNodeChildFieldDef1 = new lizardTreeNode();
 
@@ -274,12 +274,12 @@ namespace LizardControls
 					TblNodeFieldDef.Nodes.Add(TblNodeChildFieldDef1);
 
 					lizardTreeNode TblNodeChildFieldDef2 = new lizardTreeNode();
-					TblNodeChildFieldDef2.FieldDef_FieldLength = int.Parse(sq.get("length").ToString());
+					TblNodeChildFieldDef2.FieldDef_FieldLength = int.Parse(sq.get("length"));
 					TblNodeChildFieldDef2.Text = "Length: " + TblNodeChildFieldDef2.FieldDef_FieldLength.ToString();
 					TblNodeFieldDef.Nodes.Add(TblNodeChildFieldDef2);
 				}
 
-				this.SelectedNode	= (TreeNode)r;
+				this.SelectedNode	= r;
 			}
 
 			sq.terminate();
@@ -345,7 +345,7 @@ namespace LizardControls
 			if(sq1.Command != null)
 				if(sq1.ExecuteReader(sq1.Command))
 				{
-					this.SelectedNode = (TreeNode)n;
+					this.SelectedNode = n;
 					while(sq1.read())
 					{
 						foundRows = true;
@@ -363,7 +363,7 @@ namespace LizardControls
 								// if datetime then parse( sq.get(fieldName[i]) to DateTime) 
 								// and then format using short date
 
-								string fn = sq1.get(fieldName[i]).ToString().Trim();
+								string fn = sq1.get(fieldName[i]).Trim();
 
 								if (!string.IsNullOrEmpty(tableName) && (string)getDataType(fieldName[i], tableName) == "datetime")
 								{
@@ -527,7 +527,7 @@ namespace LizardControls
 			if(sq1.Command != null)
 				if(sq1.ExecuteReader(sq1.Command))
 				{
-					this.SelectedNode = (TreeNode)ftNode;
+					this.SelectedNode = ftNode;
 					while(sq1.read())
 						{
 							r = true;
@@ -540,7 +540,7 @@ namespace LizardControls
 								}
 								else
 								{
-									fNode.Text += sq1.get(fieldName[i]).ToString().Trim();
+									fNode.Text += sq1.get(fieldName[i]).Trim();
 								}
 							}
 
@@ -569,7 +569,7 @@ namespace LizardControls
 				// -1 means no record to highlight, as does an id that no row holds.
 				if(selectedRecordId != -1 && selectedNode != null)
 				{
-					this.SelectedNode = (TreeNode) selectedNode;
+					this.SelectedNode = selectedNode;
 					this.SelectedNode.ForeColor = Color.Blue;
 					this.SelectedNode.EnsureVisible();
 					this.SelectedNode.NodeFont = new Font(this.Font, FontStyle.Underline | FontStyle.Italic);
