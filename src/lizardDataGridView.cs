@@ -705,12 +705,12 @@ namespace LizardControls
 							where = where + "' AND syscolumns.name = '" + fieldBuff;
 							where = where + "' AND sysobjects.xtype='U' ";
 							sql = sqlStat  + where + orderBuff;
-							lizardSQLSource SQ = new lizardSQLSource();
-							SQ.ServerSource = sq.ServerSource;
-							SQ.sqlConnect = true;
-							dataType = SQ.GetSqlDataType(sql, SQ);
-							if(SQ != null) {
-								SQ.terminate();
+							lizardSQLSource typeSource = new lizardSQLSource();
+							typeSource.ServerSource = sq.ServerSource;
+							typeSource.sqlConnect = true;
+							dataType = typeSource.GetSqlDataType(sql, typeSource);
+							if(typeSource != null) {
+								typeSource.terminate();
 							}
 							switch(dataType.ToString()) {
 								case "bit" :

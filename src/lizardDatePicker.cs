@@ -205,7 +205,7 @@ namespace LizardControls
                 if (_connect == true)
                 {
                     success = true;
-                    // Check if the lzSqlSource is set to True.
+                    // Check if the lizardSqlSource is set to True.
                     if (sq.ServerSource.Connect == false)
                     {
                         // Ask to set lizardSqlSource to True - Yes or No?
@@ -284,7 +284,7 @@ namespace LizardControls
         }
 
         /// <summary>
-        /// Gets or sets the tablename for the lizardValidator instance.
+        /// Gets or sets the tablename for the lizardDatePicker instance.
         /// TableName is used with the FieldName in the SqlDataSource, both
         /// properties are used to load the control.ex:
         /// SELECT recordId, tableName.fieldName FROM tableName ORDER BY fieldName.

@@ -213,7 +213,7 @@ namespace LizardControls
     /// </summary>
     public bool ExecuteReader(SqlCommand cmd)
     {
-      bool sucess = true;
+      bool success = true;
       try
       {
         Reader = cmd.ExecuteReader();
@@ -221,10 +221,10 @@ namespace LizardControls
       catch (System.Data.SqlClient.SqlException ex)
       {
         DisplaySqlErrors(ex);
-        sucess = false;
+        success = false;
       }
 
-      return sucess;
+      return success;
     }
 
     internal bool write()

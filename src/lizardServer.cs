@@ -724,23 +724,23 @@ namespace LizardControls
                 
                 // Falls back to the first loaded catalog when none was chosen, and returns ""
                 // while not connected.
-                string _initialCataloge1 = "";
+                string _returnCatalog = "";
                 if (Connect)
                 {
                     if (!string.IsNullOrEmpty(_initialCataloge))
                     {
-                        _initialCataloge1 = _initialCataloge;
+                        _returnCatalog = _initialCataloge;
                     }
                     else
                     {
                         if (serverCatalogs._Names != null)
                         {
-                            _initialCataloge1 = serverCatalogs._Names[0];
+                            _returnCatalog = serverCatalogs._Names[0];
                         }
                     }
                 }
 
-                return _initialCataloge1;
+                return _returnCatalog;
             }
             set 
             { 

@@ -133,7 +133,7 @@ namespace LizardControls
             // Selecting all on entry lets the first typed key replace the existing value.
             this.SelectAll();
 
-            // 2012-04-21- Determines whether the lable2f is visible or not, based on the
+            // 2012-04-21- Determines whether the hint label l is visible or not, based on the
             // ShowFieldAssist property.
             if (ShowFieldAssist == true)
             {

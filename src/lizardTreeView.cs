@@ -237,21 +237,21 @@ namespace LizardControls
 			if(sq.Command == null) return;
 			if(sq.ExecuteReader(sq.Command) == false) return;
 
-			string tb1 = "";
-			string tb2 = "";
+			string lastTableName = "";
+			string rowTableName = "";
 			while(sq.read())
 			{
-				tb2 = sq.get("table_name");
+				rowTableName = sq.get("table_name");
 				
 				this.SelectedNode = r;
 
-				if(tb1 == "" || tb1 != tb2)
+				if(lastTableName == "" || lastTableName != rowTableName)
 				{
 					NodeTable = new lizardTreeNode();
-					NodeTable.Node_Table = tb2;
+					NodeTable.Node_Table = rowTableName;
 					NodeTable.Text = NodeTable.Node_Table;
 					r.Nodes.Add(NodeTable);
-					tb1 = NodeTable.Node_Table;
+					lastTableName = NodeTable.Node_Table;
 				}
 
 				if(tb == "" || tb != sq.get("table_name"))
@@ -267,16 +267,16 @@ namespace LizardControls
 
 					this.SelectedNode = TblNodeFieldDef;
 
-					lizardTreeNode TblNodeChildFieldDef1 = new lizardTreeNode();
+					lizardTreeNode TblNodeFieldType = new lizardTreeNode();
 
-					TblNodeChildFieldDef1.FieldDef_FieldType = sq.get("datatype");
-					TblNodeChildFieldDef1.Text = "Type: " + TblNodeChildFieldDef1.FieldDef_FieldType;
-					TblNodeFieldDef.Nodes.Add(TblNodeChildFieldDef1);
+					TblNodeFieldType.FieldDef_FieldType = sq.get("datatype");
+					TblNodeFieldType.Text = "Type: " + TblNodeFieldType.FieldDef_FieldType;
+					TblNodeFieldDef.Nodes.Add(TblNodeFieldType);
 
-					lizardTreeNode TblNodeChildFieldDef2 = new lizardTreeNode();
-					TblNodeChildFieldDef2.FieldDef_FieldLength = int.Parse(sq.get("length"));
-					TblNodeChildFieldDef2.Text = "Length: " + TblNodeChildFieldDef2.FieldDef_FieldLength.ToString();
-					TblNodeFieldDef.Nodes.Add(TblNodeChildFieldDef2);
+					lizardTreeNode TblNodeFieldLength = new lizardTreeNode();
+					TblNodeFieldLength.FieldDef_FieldLength = int.Parse(sq.get("length"));
+					TblNodeFieldLength.Text = "Length: " + TblNodeFieldLength.FieldDef_FieldLength.ToString();
+					TblNodeFieldDef.Nodes.Add(TblNodeFieldLength);
 				}
 
 				this.SelectedNode	= r;
